@@ -33,6 +33,7 @@ namespace GarviNor
             var test = (sender as TextBlock).Tag;
             action = int.Parse(test.ToString());
             MainWindow application = Application.Current.MainWindow as MainWindow;
+            if (action <= 3 && action >= getServers.IpPortList.Count) return; //no server list (offline)
 
             switch (action)
             {
@@ -83,6 +84,14 @@ namespace GarviNor
                                 {
                                     application.pbar.Value = 100;
                                     application.procents.Text = "Загрузка завершена";
+                                    application.block.Visibility = Visibility.Hidden;
+                                    application.installer.Text = "НАЧАТЬ УСТАНОВКУ";
+                                }
+                                else if (e.DownloadStatus == DownloadHandler.DownloadStatusFlags.Failed)
+                                {
+                                    application.procents.Text = "Загрузка прервана";
+                                    application.error.Text = "НЕ УДАЛОСЬ ЗАГРУЗИТЬ ФАЙЛЫ ИГРЫ, ПОПРОБУЙТЕ ЕЩЕ РАЗ";
+                                    application.error.Visibility = Visibility.Visible;
                                     application.block.Visibility = Visibility.Hidden;
                                     application.installer.Text = "НАЧАТЬ УСТАНОВКУ";
                                 }

@@ -25,9 +25,16 @@ namespace GarviNor
         {
             InitializeComponent();
             servers.GetServerInfo();
-            buttons.ReadPath();
-            strings.GetUrlStrings();
-            LoadNews.readXmlContent(strings.NewsLink);
+            try
+            {
+                buttons.ReadPath();
+                strings.GetUrlStrings();
+                LoadNews.readXmlContent(strings.NewsLink);
+            }
+            catch
+            {
+
+            }
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)

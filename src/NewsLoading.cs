@@ -42,6 +42,7 @@ namespace GarviNor
 
 
             MainWindow application = Application.Current.MainWindow as MainWindow;
+            if (CarouselItemList.Count == 0) return;
             application.newsimage.Fill = new ImageBrush(CarouselItemList[0].ImageURL);
             application.titlebox.Text = CarouselItemList[0].Title;
             application.contentbox.Text = CarouselItemList[0].Description;

@@ -30,7 +30,8 @@ namespace GarviNor
             Waiting,
             Hashing,
             Downloading,
-            Finished
+            Finished,
+            Failed
         }
         DownloadHandlerEventArgs TrackingArgs = new DownloadHandlerEventArgs();
 
@@ -163,9 +164,8 @@ namespace GarviNor
 
                             this.DownloadTracker.Invoke(this, TrackingArgs);
                         }
-                        return;
                     }
-
+                    return;
                 }
             }
             long LastBytesReceived = 0;
@@ -174,7 +174,15 @@ namespace GarviNor
             WC.CachePolicy = new System.Net.Cache.RequestCachePolicy(System.Net.Cache.RequestCacheLevel.NoCacheNoStore);
             WC.DownloadFileCompleted += (s, e) => //Completed
             {
-                if (index + 1 < PatchFileList.Count)
+                if (e.Error != null || e.Cancelled)
+                {
+                    if (this.DownloadTracker != null)
+                    {
+                        TrackingArgs.DownloadStatus = DownloadStatusFlags.Failed;
+                        this.DownloadTracker.Invoke(this, TrackingArgs);
+                    }
+                }
+                else if (index + 1 < PatchFileList.Count)
                     DownloadInjureFile(++index); // restarts downloading method
                 else
                 {
@@ -219,7 +227,7 @@ namespace GarviNor
                             break;
                         }
                     }
-                    if (isExcFile) continue;
+                    if (isExcFile) { valid = true; break; }
                     else if (UnnecessaryFile.Name == validFile.Attributes[0].InnerText)
                     {
                         valid = true;
@@ -235,7 +243,18 @@ namespace GarviNor
                 //Anonymous Delegate
                 () =>
                 { //Begin Hashing FIles ;D
-                    HashInspector();
+                    try
+                    {
+                        HashInspector();
+                    }
+                    catch
+                    {
+                        if (this.DownloadTracker != null)
+                        {
+                            TrackingArgs.DownloadStatus = DownloadStatusFlags.Failed;
+                            this.DownloadTracker.Invoke(this, TrackingArgs);
+                        }
+                    }
                 });
             DownloadThread.Start();
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -10,6 +11,7 @@ namespace GarviNor.Tests
     public class SiteTests : IDisposable
     {
         readonly LauncherSite site = new LauncherSite();
+        readonly List<(DownloadHandler.DownloadStatusFlags status, string file, int percentage)> events = new List<(DownloadHandler.DownloadStatusFlags, string, int)>();
         readonly string gameFolder = Path.Combine(Path.GetTempPath(), "garvinor-" + Guid.NewGuid().ToString("N"));
 
         public SiteTests()
@@ -23,20 +25,20 @@ namespace GarviNor.Tests
             if (Directory.Exists(gameFolder)) Directory.Delete(gameFolder, true);
         }
 
-        int Install(GetPath links)
+        DownloadHandler.DownloadStatusFlags Install(string downloadLink, string patchLink, params string[] exceptions)
         {
-            var finished = new ManualResetEventSlim();
-            int percentage = -1;
-            var downloader = new DownloadHandler(links.DownloadLink, links.PatchLink, gameFolder);
+            var ended = new ManualResetEventSlim();
+            lock (events) events.Clear();
+            var downloader = new DownloadHandler(downloadLink, patchLink, gameFolder);
+            foreach (string file in exceptions) downloader.ExceptionFileList.Add(new DownloadHandler.ExceptionFiles { File = file });
             downloader.DownloadTracker += (s, e) =>
             {
-                if (e.DownloadStatus != DownloadHandler.DownloadStatusFlags.Finished) return;
-                percentage = e.Percentage;
-                finished.Set();
+                lock (events) events.Add((e.DownloadStatus, e.File, e.Percentage));
+                if (e.DownloadStatus >= DownloadHandler.DownloadStatusFlags.Finished) ended.Set();
             };
             downloader.DownloadStartAsync();
-            Assert.True(finished.Wait(TimeSpan.FromSeconds(30)), "the download never finished");
-            return percentage;
+            Assert.True(ended.Wait(TimeSpan.FromSeconds(30)), "the download never ended");
+            lock (events) return events.First(e => e.status >= DownloadHandler.DownloadStatusFlags.Finished).status;
         }
 
         [Fact]
@@ -50,7 +52,8 @@ namespace GarviNor.Tests
             var links = new GetPath();
             links.GetUrlStrings();
 
-            Assert.Equal(100, Install(links));
+            Assert.Equal(DownloadHandler.DownloadStatusFlags.Finished, Install(links.DownloadLink, links.PatchLink));
+            lock (events) Assert.Contains((DownloadHandler.DownloadStatusFlags.Hashing, "samp.cfg", 38), events);
 
             Assert.Equal(File.ReadAllBytes(Path.Combine(files, "evvevik.txt")), File.ReadAllBytes(Path.Combine(gameFolder, "evvevik.txt")));
             Assert.Equal(File.ReadAllBytes(Path.Combine(files, "data", "fonts.txt")), File.ReadAllBytes(Path.Combine(gameFolder, "data", "fonts.txt")));
@@ -59,8 +62,35 @@ namespace GarviNor.Tests
             lock (site.Requests) Assert.DoesNotContain("/files/samp.cfg", site.Requests);
 
             lock (site.Requests) site.Requests.Clear();
-            Install(links);
+            Install(links.DownloadLink, links.PatchLink);
             lock (site.Requests) Assert.DoesNotContain(site.Requests, path => path.StartsWith("/files/"));
+        }
+
+        [Fact]
+        public void InstallKeepsExceptionFilesAndFetchesEveryOtherFileOnce()
+        {
+            Directory.CreateDirectory(gameFolder);
+            File.WriteAllText(Path.Combine(gameFolder, "evvevik.txt"), "own");
+            var links = new GetPath();
+            links.GetUrlStrings();
+
+            Assert.Equal(DownloadHandler.DownloadStatusFlags.Finished, Install(links.DownloadLink, links.PatchLink, "evvevik.txt"));
+
+            Thread.Sleep(500);
+            lock (events) Assert.Single(events, e => e.status >= DownloadHandler.DownloadStatusFlags.Finished);
+            Assert.Equal("own", File.ReadAllText(Path.Combine(gameFolder, "evvevik.txt")));
+            Assert.True(File.Exists(Path.Combine(gameFolder, "data", "fonts.txt")));
+            lock (site.Requests) Assert.Equal(new[] { "/files/samp.cfg", "/files/data/fonts.txt" }, site.Requests.Where(path => path.StartsWith("/files/")));
+        }
+
+        [Fact]
+        public void InstallReportsAFailureInsteadOfFinishing()
+        {
+            var links = new GetPath();
+            links.GetUrlStrings();
+
+            Assert.Equal(DownloadHandler.DownloadStatusFlags.Failed, Install(links.DownloadLink, "http://launcher.example/missing.xml"));
+            Assert.Equal(DownloadHandler.DownloadStatusFlags.Failed, Install(links.DownloadLink + "missing/", links.PatchLink));
         }
 
         [Fact]
