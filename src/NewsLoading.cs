@@ -18,7 +18,7 @@ namespace GarviNor
         {
             public string Title;
             public string Description;
-            public BitmapImage ImageURL;
+            public BitmapImage Image;
         }
 
         List<CarouselContent> CarouselItemList = new List<CarouselContent>();
@@ -33,7 +33,7 @@ namespace GarviNor
                 CarouselContent Content;
                 Content.Title = ParentNode.Attributes[0].InnerText;
                 Content.Description = ParentNode.Attributes[1].InnerText;
-                Content.ImageURL = new BitmapImage(new Uri(ParentNode.Attributes[2].InnerText));
+                Content.Image = new BitmapImage(new Uri(ParentNode.Attributes[2].InnerText));
                 CarouselItemList.Add(Content);
             }
         }
@@ -43,7 +43,7 @@ namespace GarviNor
 
             MainWindow application = Application.Current.MainWindow as MainWindow;
             if (CarouselItemList.Count == 0) return;
-            application.newsimage.Fill = new ImageBrush(CarouselItemList[0].ImageURL);
+            application.newsimage.Fill = new ImageBrush(CarouselItemList[0].Image);
             application.titlebox.Text = CarouselItemList[0].Title;
             application.contentbox.Text = CarouselItemList[0].Description;
 
