@@ -138,11 +138,11 @@ namespace GarviNor
                     TrackingArgs.DownloadStatus = DownloadStatusFlags.Downloading;
                     this.DownloadTracker.Invoke(this, TrackingArgs);
                 }
-                DownloadInjureFile();
+                DownloadPatchFile();
             }
         }
 
-        private void DownloadInjureFile(int index = 0) // The download logix is here 
+        private void DownloadPatchFile(int index = 0) // The download logix is here 
         {
             TrackingArgs.File = PatchFileList[index].File;
             TrackingArgs.Directory = PatchFileList[index].Directory;
@@ -154,7 +154,7 @@ namespace GarviNor
                 if (PatchFileList[index].File.Equals(eFile.File))
                 {
                     if (index + 1 < PatchFileList.Count)
-                        DownloadInjureFile(++index);
+                        DownloadPatchFile(++index);
                     else
                     {
                         if (this.DownloadTracker != null)
@@ -183,7 +183,7 @@ namespace GarviNor
                     }
                 }
                 else if (index + 1 < PatchFileList.Count)
-                    DownloadInjureFile(++index); // restarts downloading method
+                    DownloadPatchFile(++index); // restarts downloading method
                 else
                 {
 
