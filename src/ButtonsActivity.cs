@@ -32,7 +32,7 @@ namespace GarviNor
             int action;
             var test = (sender as TextBlock).Tag;
             action = int.Parse(test.ToString());
-            MainWindow application = Application.Current.MainWindow as MainWindow;
+            MainWindow mainWindow = Application.Current.MainWindow as MainWindow;
             if (action <= 3 && action >= getServers.IpPortList.Count) return; //no server list (offline)
 
             switch (action)
@@ -64,36 +64,36 @@ namespace GarviNor
                 case 15://install
                     if (SaveConf.gamepath == "")
                     {
-                        application.installer.Text = "УКАЖИТЕ ПУТЬ";
+                        mainWindow.installer.Text = "УКАЖИТЕ ПУТЬ";
                     }
                     else
                     {
                         DownloadHandler Downloader = new DownloadHandler(getServers.DownloadLink, getServers.PatchLink, SaveConf.gamepath);
                         Downloader.DownloadTracker += (s, e) =>
                         {
-                            application.Dispatcher.Invoke(() =>
+                            mainWindow.Dispatcher.Invoke(() =>
                             {
-                                application.error.Visibility = Visibility.Hidden;
-                                application.block.Visibility = Visibility.Visible;
-                                application.procents.Visibility = Visibility.Visible;
-                                application.pbar.Value = e.Percentage;
-                                application.procents.Text = e.Percentage.ToString() + "% загружено";
-                                application.installer.Text = "УСТАНОВКА...";
-                                application.warningblock.Visibility = Visibility.Hidden;
+                                mainWindow.error.Visibility = Visibility.Hidden;
+                                mainWindow.block.Visibility = Visibility.Visible;
+                                mainWindow.procents.Visibility = Visibility.Visible;
+                                mainWindow.pbar.Value = e.Percentage;
+                                mainWindow.procents.Text = e.Percentage.ToString() + "% загружено";
+                                mainWindow.installer.Text = "УСТАНОВКА...";
+                                mainWindow.warningblock.Visibility = Visibility.Hidden;
                                 if (e.DownloadStatus == DownloadHandler.DownloadStatusFlags.Finished)
                                 {
-                                    application.pbar.Value = 100;
-                                    application.procents.Text = "Загрузка завершена";
-                                    application.block.Visibility = Visibility.Hidden;
-                                    application.installer.Text = "НАЧАТЬ УСТАНОВКУ";
+                                    mainWindow.pbar.Value = 100;
+                                    mainWindow.procents.Text = "Загрузка завершена";
+                                    mainWindow.block.Visibility = Visibility.Hidden;
+                                    mainWindow.installer.Text = "НАЧАТЬ УСТАНОВКУ";
                                 }
                                 else if (e.DownloadStatus == DownloadHandler.DownloadStatusFlags.Failed)
                                 {
-                                    application.procents.Text = "Загрузка прервана";
-                                    application.error.Text = "НЕ УДАЛОСЬ ЗАГРУЗИТЬ ФАЙЛЫ ИГРЫ, ПОПРОБУЙТЕ ЕЩЕ РАЗ";
-                                    application.error.Visibility = Visibility.Visible;
-                                    application.block.Visibility = Visibility.Hidden;
-                                    application.installer.Text = "НАЧАТЬ УСТАНОВКУ";
+                                    mainWindow.procents.Text = "Загрузка прервана";
+                                    mainWindow.error.Text = "НЕ УДАЛОСЬ ЗАГРУЗИТЬ ФАЙЛЫ ИГРЫ, ПОПРОБУЙТЕ ЕЩЕ РАЗ";
+                                    mainWindow.error.Visibility = Visibility.Visible;
+                                    mainWindow.block.Visibility = Visibility.Hidden;
+                                    mainWindow.installer.Text = "НАЧАТЬ УСТАНОВКУ";
                                 }
                             });
                         };
@@ -101,17 +101,17 @@ namespace GarviNor
                     }
                     break;
                 case 14://settings1
-                    application.settings.Visibility = Visibility.Collapsed;
+                    mainWindow.settings.Visibility = Visibility.Collapsed;
                     break;
                 case 13://settings
-                    application.settings.Visibility = Visibility.Visible;
+                    mainWindow.settings.Visibility = Visibility.Visible;
                     break;
                 case 12://GTA SA path
                     var dialog = new System.Windows.Forms.FolderBrowserDialog();
                     if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                     {
                         SaveConf.gamepath = dialog.SelectedPath;
-                        application.gamepathlabel.Text = SaveConf.gamepath;
+                        mainWindow.gamepathlabel.Text = SaveConf.gamepath;
                         SaveConf.SaveConfig();
                     }
                     break;
@@ -121,10 +121,10 @@ namespace GarviNor
                     Application.Current.Shutdown();
                     break;
                 case 9: //sys hide
-                    application.WindowState = WindowState.Minimized;
+                    mainWindow.WindowState = WindowState.Minimized;
                     break;
                 case 5:
-                    SaveConf.nickname = application.nicknamebox.Text;
+                    SaveConf.nickname = mainWindow.nicknamebox.Text;
                     SaveConf.SaveConfig();
                     Process.Start(Application.ResourceAssembly.Location);
                     Application.Current.Shutdown();

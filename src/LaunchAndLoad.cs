@@ -12,7 +12,7 @@ namespace GarviNor
         public string nickname = "";
         public void launch(string ip, string port)
         {
-            MainWindow application = Application.Current.MainWindow as MainWindow;
+            MainWindow mainWindow = Application.Current.MainWindow as MainWindow;
             if (System.IO.File.Exists(this.gamepath + "/samp.exe") && System.IO.File.Exists(this.gamepath + "/gta_sa.exe"))
             {
                 RegistryKey OurKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\SAMP");
@@ -24,8 +24,8 @@ namespace GarviNor
             }
             else
             {
-                application.settings.Visibility = Visibility.Visible;
-                application.warningblock.Visibility = Visibility.Visible;
+                mainWindow.settings.Visibility = Visibility.Visible;
+                mainWindow.warningblock.Visibility = Visibility.Visible;
             }
 
         }
@@ -42,15 +42,15 @@ namespace GarviNor
         }
         public void LoadConfig()
         {
-            MainWindow application = Application.Current.MainWindow as MainWindow;
+            MainWindow mainWindow = Application.Current.MainWindow as MainWindow;
             try
             {
                 RegistryKey OurKey = Registry.CurrentUser.OpenSubKey("Software\\RDSGTA");
                 this.nickname = OurKey.GetValue("nname").ToString();
-                application.nicknamebox.Text = this.nickname;
-                application.g2.Text = this.nickname;
+                mainWindow.nicknamebox.Text = this.nickname;
+                mainWindow.g2.Text = this.nickname;
                 this.gamepath = OurKey.GetValue("gtasa").ToString();
-                application.gamepathlabel.Text = this.gamepath;
+                mainWindow.gamepathlabel.Text = this.gamepath;
                 OurKey.Close();
             }
             catch { };

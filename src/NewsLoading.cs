@@ -41,11 +41,11 @@ namespace GarviNor
         {
 
 
-            MainWindow application = Application.Current.MainWindow as MainWindow;
+            MainWindow mainWindow = Application.Current.MainWindow as MainWindow;
             if (CarouselItemList.Count == 0) return;
-            application.newsimage.Fill = new ImageBrush(CarouselItemList[0].Image);
-            application.titlebox.Text = CarouselItemList[0].Title;
-            application.contentbox.Text = CarouselItemList[0].Description;
+            mainWindow.newsimage.Fill = new ImageBrush(CarouselItemList[0].Image);
+            mainWindow.titlebox.Text = CarouselItemList[0].Title;
+            mainWindow.contentbox.Text = CarouselItemList[0].Description;
 
 
 
