@@ -29,9 +29,7 @@ namespace GarviNor
 
         public void controlAction(object sender, MouseButtonEventArgs a)
         {
-            int action;
-            var test = (sender as TextBlock).Tag;
-            action = int.Parse(test.ToString());
+            int action = int.Parse((sender as TextBlock).Tag.ToString());
             MainWindow mainWindow = Application.Current.MainWindow as MainWindow;
             if (action <= 3 && action >= getServers.IpPortList.Count) return; //no server list (offline)
 
