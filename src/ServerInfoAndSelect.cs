@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Text;
 using System.Windows.Media;
 using System.Web.Script.Serialization;
 using System.Windows.Controls;
@@ -17,17 +16,16 @@ namespace GarviNor
         {
             try
             {
-                Uri address = new Uri($"http://servers.example/online.php?launcher");
+                Uri address = new Uri("http://servers.example/online.php?launcher");
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(address);
                 request.Method = "GET";
                 request.Accept = "application/json";
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 StreamReader reader = new StreamReader(response.GetResponseStream());
-                StringBuilder sb = new StringBuilder();
-                sb.Append(reader.ReadToEnd());
+                string json = reader.ReadToEnd();
                 response.Close();
                 var serializer = new JavaScriptSerializer();
-                result = serializer.DeserializeObject(sb.ToString());
+                result = serializer.DeserializeObject(json);
             }
             catch
             {
