@@ -78,19 +78,19 @@ namespace GarviNor
                 catch
                 {
                     Random rand = new Random();
-                    int offlinev1 = rand.Next(80, 99);
-                    int offlinev2 = 250 - offlinev1;
-                    float offlinept = 1.0f - (float.Parse(offlinev1.ToString()) / float.Parse(250.ToString()));
+                    int offlinePlayers = rand.Next(80, 99);
+                    int offlineFreeSlots = 250 - offlinePlayers;
+                    float offlineStatusbar = 1.0f - (offlinePlayers / 250f);
 
                     freeSlotsCount[i].Foreground = new SolidColorBrush(Colors.Green);
 
-                    serverText[i].Text = $"{offlinev1}" + newText.Generate(int.Parse(offlinev1.ToString()), " ИГРОК", " ИГРОКА", " ИГРОКОВ");
+                    serverText[i].Text = $"{offlinePlayers}" + newText.Generate(offlinePlayers, " ИГРОК", " ИГРОКА", " ИГРОКОВ");
 
                     freeSlots[i].Text = "ДОСТУПНО ЕЩЕ";
 
-                    freeSlotsCount[i].Text = $"{offlinev2}" + newText.Generate(offlinev2, " СЛОТ", " СЛОТА", " СЛОТОВ");
+                    freeSlotsCount[i].Text = $"{offlineFreeSlots}" + newText.Generate(offlineFreeSlots, " СЛОТ", " СЛОТА", " СЛОТОВ");
 
-                    animations[i].To = offlinept;
+                    animations[i].To = offlineStatusbar;
                 }
             }
         }
