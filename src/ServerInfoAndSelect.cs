@@ -38,7 +38,7 @@ namespace GarviNor
         public void SetServerInfo()
         {
             MainWindow mainWindow = (MainWindow)System.Windows.Application.Current.MainWindow;
-            DeclensionGenerator newText = new DeclensionGenerator();
+            DeclensionGenerator declension = new DeclensionGenerator();
 
             DoubleAnimation[] animations =
             {
@@ -66,13 +66,13 @@ namespace GarviNor
                 {
                     // ДАННЫЕ
                     TextBlock server = serverText[i];
-                    server.Text = result[i]["info"][0]["players"].ToString() + newText.Generate(int.Parse(result[i]["info"][0]["players"].ToString()), " ИГРОК", " ИГРОКА", " ИГРОКОВ");
+                    server.Text = result[i]["info"][0]["players"].ToString() + declension.Generate(int.Parse(result[i]["info"][0]["players"].ToString()), " ИГРОК", " ИГРОКА", " ИГРОКОВ");
                     freeSlots[i].Text = "ДОСТУПНО ЕЩЕ";
                     int freeSlotsCountOutput = (Int32.Parse(result[i]["info"][0]["maxplayers"].ToString()) - Int32.Parse(result[i]["info"][0]["players"].ToString()));
                     float statusbar = 1.0f - (float.Parse(result[i]["info"][0]["players"].ToString()) / float.Parse(result[i]["info"][0]["maxplayers"].ToString()));
                     if (freeSlotsCountOutput > 50) { freeSlotsCount[i].Foreground = new SolidColorBrush(Colors.Green); }
                     else { freeSlotsCount[i].Foreground = new SolidColorBrush(Colors.Yellow); }
-                    freeSlotsCount[i].Text = $"{freeSlotsCountOutput}" + newText.Generate(freeSlotsCountOutput, " СЛОТ", " СЛОТА", " СЛОТОВ");
+                    freeSlotsCount[i].Text = $"{freeSlotsCountOutput}" + declension.Generate(freeSlotsCountOutput, " СЛОТ", " СЛОТА", " СЛОТОВ");
                     animations[i].To = statusbar;
                 }
                 catch
@@ -84,11 +84,11 @@ namespace GarviNor
 
                     freeSlotsCount[i].Foreground = new SolidColorBrush(Colors.Green);
 
-                    serverText[i].Text = $"{offlinePlayers}" + newText.Generate(offlinePlayers, " ИГРОК", " ИГРОКА", " ИГРОКОВ");
+                    serverText[i].Text = $"{offlinePlayers}" + declension.Generate(offlinePlayers, " ИГРОК", " ИГРОКА", " ИГРОКОВ");
 
                     freeSlots[i].Text = "ДОСТУПНО ЕЩЕ";
 
-                    freeSlotsCount[i].Text = $"{offlineFreeSlots}" + newText.Generate(offlineFreeSlots, " СЛОТ", " СЛОТА", " СЛОТОВ");
+                    freeSlotsCount[i].Text = $"{offlineFreeSlots}" + declension.Generate(offlineFreeSlots, " СЛОТ", " СЛОТА", " СЛОТОВ");
 
                     animations[i].To = offlineStatusbar;
                 }
